@@ -248,6 +248,11 @@ public class GameController : MonoBehaviour {
 		SceneManager.LoadScene ("MainScene", LoadSceneMode.Single);
 	}
 
+	//Back to the main menu
+	public void Back(){
+		SceneManager.LoadScene ("MainMenu", LoadSceneMode.Single);
+	}
+
 	string GetRandomBackground()
 	{
 		// The integer Range excludes its maximum, giving 0..4, one index per case. Each name must
@@ -308,6 +313,10 @@ public class GameController : MonoBehaviour {
 
 		foreach (Text t in scoreText) {
 			t.text = score.ToString();
+		}
+
+		if (Audio.instance.playMusic) {
+			Audio.instance.MusicTheme ();
 		}
 
 		Invoke ("StartGame", 1);

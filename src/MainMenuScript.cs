@@ -53,7 +53,7 @@ public class MainMenuScript : MonoBehaviour {
 				ZPlayerPrefs.SetInt (statsKeys[i], 1);
 			}
 		}
-		if (!ZPlayerPrefs.HasKey ("money") || ZPlayerPrefs.HasKey ("money")) {
+		if (!ZPlayerPrefs.HasKey ("money")) {
 			ZPlayerPrefs.SetInt ("money", 888888888);
 		}
 		ZPlayerPrefs.Save ();

@@ -148,10 +148,12 @@ public class PlayerController : MonoBehaviour {
 
 
 	/// <summary>
-	/// Do sound when shooting
+	/// Do sound and fire the bullet when the Attack animation shoots
 	/// </summary>
 	void ShootSound(){
 		Audio.instance.Shoot ();
+		GameObject bullet = (GameObject)Instantiate (prefab, transform.position, q);
+		bullet.SendMessage ("Shoot", direction);
 	}
 
 	/// <summary>
