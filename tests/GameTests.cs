@@ -250,6 +250,7 @@ public class GameTests {
 		Assert.Equal(7, ZPlayerPrefs.GetInt("money"));
 		Assert.Equal(("7$", "500"), (Text("Money"), Text("Score")));
 		Do("click GameController Back", "wait 0.02");
+		Assert.True(Shown("MainMenu"));
 		Assert.Equal("7$", Text("Money"));
 	}
 
@@ -265,7 +266,10 @@ public class GameTests {
 	[Fact]
 	public void SoundsAtMostTwoLasersAndMusicChanges() {
 		Round();
-		Do("wait 1", "tap 0 450", "tap 0 450", "tap 0 450", "wait 0.2");
+		AudioSource theme = Audio.instance.GetComponent<AudioSource>();
+		Do("wait 0.5");
+		Assert.InRange(theme.volume, 0.15f, 0.3f); // fading out before the track starts
+		Do("wait 0.5", "tap 0 450", "tap 0 450", "tap 0 450", "wait 0.2");
 		Assert.Equal(2, AudioSource.played.Count(s => s.StartsWith("laser")));
 		Audio.instance.playSounds = false;
 		AudioSource.played.Clear();
