@@ -3,7 +3,7 @@
 using System;
 
 namespace UnityEngine.Advertisements {
-	public enum ShowResult { Failed, Skipped, Finished, NotReady }
+	public enum ShowResult { Finished, NotReady }
 
 	public class ShowOptions {
 		public Action<ShowResult> resultCallback;

@@ -388,7 +388,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum TouchPhase { Began, Ended }
+	public enum TouchPhase { Began }
 
 	public struct Touch {
 		public int fingerId;
