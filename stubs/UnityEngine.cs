@@ -198,7 +198,7 @@ namespace UnityEngine {
 
 		public static void Frame() {
 			now += step;
-			List<MonoBehaviour> live = scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+			List<MonoBehaviour> live = Live<MonoBehaviour>();
 			foreach (MonoBehaviour b in live.Where(b => !b.started)) {
 				b.started = true;
 				Call(b, "Start");
@@ -225,6 +225,8 @@ namespace UnityEngine {
 			foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().ToList()) Call(b, "Awake");
 		}
 
+		static List<T> Live<T>() => scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+
 		static GameObject Root(GameObject g) => g.transform.parent == null ? g : Root(g.transform.parent.gameObject);
 
 		internal static void Call(object target, string name, params object[] args) {
@@ -245,7 +247,7 @@ namespace UnityEngine {
 		}
 
 		static void Physics() {
-			List<Collider2D> all = scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).ToList();
+			List<Collider2D> all = Live<Collider2D>();
 			var touching = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
