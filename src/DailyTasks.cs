@@ -87,5 +87,7 @@ public class DailyTasks : MonoBehaviour {
 			yield return new WaitForSeconds(1);
 		} while (interval.TotalSeconds > 0);
 		GenerateNewTask(index);
+		time[index].text = string.Empty;
+		ShowTask(index);
 	}
 }

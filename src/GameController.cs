@@ -440,6 +440,7 @@ public class GameController : MonoBehaviour {
 	/// </summary>
 	 IEnumerator CreateMob(string type, float seconds){
 		float timeStamp = Time.time;
+		float offset = 0;
 
 		while (!gameOver) {
 
@@ -465,7 +466,6 @@ public class GameController : MonoBehaviour {
 
 
 				GameObject obj = null;
-				float offset = 0;
 				if (type == "Enemy") {
 					//Spawn enemies
 					obj = enemies [Choose (probability)];
