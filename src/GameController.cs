@@ -86,15 +86,15 @@ public class GameController : MonoBehaviour {
 	/// <param name="position">Position.</param>
 	public void ScorePopup(string value, Vector3 position)
 	{
-		GameObject obj = (GameObject)Instantiate (scorePrefab);
-		obj.transform.parent = GameObject.Find ("Canvas").transform;
+		GameObject popup = (GameObject)Instantiate (scorePrefab);
+		popup.transform.parent = GameObject.Find ("Canvas").transform;
 		position.z = 0;
-		obj.transform.position = position;
-		obj.transform.localScale = new Vector3 (1, 1, 1);
+		popup.transform.position = position;
+		popup.transform.localScale = new Vector3 (1, 1, 1);
 
-		List<Text> comp = new List<Text>( obj.GetComponentsInChildren<Text>() );
+		List<Text> texts = new List<Text>( popup.GetComponentsInChildren<Text>() );
 
-		foreach ( Text t in comp ){
+		foreach ( Text t in texts ){
 			t.text = value;
 		}
 	}
@@ -117,10 +117,10 @@ public class GameController : MonoBehaviour {
 			t.text = score.ToString();
 		}
 
-		string temp = value.ToString ();
+		string popupText = value.ToString ();
 		if (health > 1)
-			temp = health.ToString () + "x" + temp;
-		ScorePopup ( temp, position );
+			popupText = health.ToString () + "x" + popupText;
+		ScorePopup ( popupText, position );
 	}
 
 	public void CreateBoom(){
@@ -300,9 +300,9 @@ public class GameController : MonoBehaviour {
 		
 		// This is the bottom-left screen corner in world units. With the camera centred on the
 		// origin both values are negative, so -xboundary is the right edge and -yboundary the top.
-		Vector3 temp = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
-		xboundary = temp.x;
-		yboundary = temp.y;
+		Vector3 bottomLeft = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0));
+		xboundary = bottomLeft.x;
+		yboundary = bottomLeft.y;
 		// This is a third of the half-width, e.g. 2 when xboundary is -6. Spawns on the top and
 		// bottom edges stay within this distance of a corner.
 		third = Mathf.Abs (xboundary / 3);
@@ -383,32 +383,32 @@ public class GameController : MonoBehaviour {
 
 	Vector2 GenerateSpawnPoint()
 	{
-		float tempX;
-		float tempY;
+		float x;
+		float y;
 		// The integer Range yields 0..3, so default is never taken. Cases 0 and 1 spawn on the
 		// left and right edges a unit inside top and bottom; cases 2 and 3 spawn on the top or
 		// bottom edge near a corner.
 		switch (UnityEngine.Random.Range (0, 4)) {
 		case 0:
 			{
-				tempX = xboundary;
-				tempY = UnityEngine.Random.Range (yboundary + 1.0f, -yboundary - 1.0f);
+				x = xboundary;
+				y = UnityEngine.Random.Range (yboundary + 1.0f, -yboundary - 1.0f);
 				break;
 			}
 		case 1:
 			{
-				tempX = -xboundary;
-				tempY = UnityEngine.Random.Range (yboundary + 1.0f, -yboundary - 1.0f);
+				x = -xboundary;
+				y = UnityEngine.Random.Range (yboundary + 1.0f, -yboundary - 1.0f);
 				break;
 			}
 		case 2:
 			{
 				if (UnityEngine.Random.Range (0, 2) == 1) {
-					tempX = UnityEngine.Random.Range(xboundary, xboundary + third);
-					tempY = -yboundary;
+					x = UnityEngine.Random.Range(xboundary, xboundary + third);
+					y = -yboundary;
 				} else {
-					tempX = UnityEngine.Random.Range(xboundary, xboundary + third);
-					tempY = yboundary;
+					x = UnityEngine.Random.Range(xboundary, xboundary + third);
+					y = yboundary;
 				}
 				break;
 			}
@@ -416,23 +416,23 @@ public class GameController : MonoBehaviour {
 		case 3:
 			{
 				if (UnityEngine.Random.Range (0, 2) == 1) {
-					tempX = UnityEngine.Random.Range(-xboundary - third, -xboundary);
-					tempY = -yboundary;
+					x = UnityEngine.Random.Range(-xboundary - third, -xboundary);
+					y = -yboundary;
 				} else {
-					tempX = UnityEngine.Random.Range(-xboundary - third, -xboundary);
-					tempY = yboundary;
+					x = UnityEngine.Random.Range(-xboundary - third, -xboundary);
+					y = yboundary;
 				}
 				break;
 			}
 		default:
 			{
-				tempX = 0;
-				tempY = 0;
+				x = 0;
+				y = 0;
 				break;
 			}
 		}
 
-		return new Vector2 (tempX, tempY);
+		return new Vector2 (x, y);
 	}
 
 	/// <summary>
@@ -465,10 +465,10 @@ public class GameController : MonoBehaviour {
 				Quaternion rotation = Quaternion.AngleAxis (angle, Vector3.forward);
 
 
-				GameObject obj = null;
+				GameObject prefab = null;
 				if (type == "Enemy") {
 					//Spawn enemies
-					obj = enemies [Choose (probability)];
+					prefab = enemies [Choose (probability)];
 					//increase difficulty at some rate
 					if (timeStamp + 5 < Time.time) {
 						if (seconds > 0.05f) {
@@ -479,20 +479,20 @@ public class GameController : MonoBehaviour {
 					}
 				} else if (type == "Friendly") {
 					//Spawn friendly
-					obj = friendPrefab;
+					prefab = friendPrefab;
 				}
 
-				GameObject myPref = (GameObject)Instantiate (obj, position, rotation);
+				GameObject mob = (GameObject)Instantiate (prefab, position, rotation);
 				Enemy script;
 				// Only objects with an Enemy component are sped up, counted toward the cap and hit
 				// by the boom.
-				if ((script = myPref.GetComponent<Enemy> ()) != null) {
+				if ((script = mob.GetComponent<Enemy> ()) != null) {
 					script.speed += offset;
 					spawnedEnemies.Add (script);
 				}
-				Vector3 locScale = myPref.transform.localScale;
+				Vector3 locScale = mob.transform.localScale;
 				locScale.y *= flip;
-				myPref.transform.localScale = locScale;
+				mob.transform.localScale = locScale;
 
 			}
 			yield return new WaitForSeconds (seconds);

@@ -164,7 +164,7 @@ public class PlayerController : MonoBehaviour {
 	{
 		Vector3 position = transform.position;
 
-		int temp = 1;
+		int flip = 1;
 
 		// Ammo runs from 0 to 3 and a shot needs more than 0.5 left, so a full bar gives five
 		// shots. Aiming and turning still happen when no shot fires.
@@ -183,12 +183,12 @@ public class PlayerController : MonoBehaviour {
 
 		//Method3 direction to side-flip, if needed
 		if( (direction.x < 0 && lookRight) || (direction.x > 0 && !lookRight) ){
-			temp = -1;
+			flip = -1;
 			lookRight = !lookRight;
 		}
 
 		Vector3 locScale = gameObject.transform.localScale;
-		locScale.y *= temp;
+		locScale.y *= flip;
 		gameObject.transform.localScale = locScale;
 
 
