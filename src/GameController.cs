@@ -457,7 +457,7 @@ public class GameController : MonoBehaviour {
 
 				Vector3 position = new Vector3 (generatedPoint.x, generatedPoint.y, 0);
 
-				//Method2: get vector of direction, convert to angle, applu to Quaternion.AngleAxis
+				//Get vector of direction, convert to angle, apply to Quaternion.AngleAxis
 				Vector3 target = GameObject.Find ("Player").transform.position;
 				Vector3 direction = target - position;
 				direction.z = 0;

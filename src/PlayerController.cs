@@ -175,13 +175,13 @@ public class PlayerController : MonoBehaviour {
 			animatorComponent.SetTrigger ("Attack");
 		}
 
-		//Method2: get vector of direction, convert to angle, applu to Quaternion.AngleAxis
+		//Get vector of direction, convert to angle, apply to Quaternion.AngleAxis
 		direction = target - position;
 		direction.z = 0;
 		float angle = Mathf.Atan2 (direction.y, direction.x) * 180 / Mathf.PI;
 		q = Quaternion.AngleAxis(angle, Vector3.forward);
 
-		//Method3 direction to side-flip, if needed
+		//Use direction to side-flip, if needed
 		if( (direction.x < 0 && lookRight) || (direction.x > 0 && !lookRight) ){
 			flip = -1;
 			lookRight = !lookRight;
@@ -192,7 +192,7 @@ public class PlayerController : MonoBehaviour {
 		gameObject.transform.localScale = locScale;
 
 
-		//Method2&3 applying
+		//Apply rotation
 		gameObject.transform.rotation = q;
 	}
 }
