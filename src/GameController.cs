@@ -155,7 +155,7 @@ public class GameController : MonoBehaviour {
 		score -= value;
 
 		foreach (Text t in scoreText) {
-			t.text = score.ToString();;
+			t.text = score.ToString();
 		}
 
 		ScorePopup ( "-" + value.ToString (), position ); //negative score signature
@@ -208,7 +208,7 @@ public class GameController : MonoBehaviour {
 			moneyText [1].text = curVal + "$";
 
 			foreach (Text t in scoreText) {
-				t.text = curScore + string.Empty;
+				t.text = curScore.ToString();
 			}
 
 			curVal++;

@@ -199,7 +199,7 @@ public class MainMenuScript : MonoBehaviour {
 		for (int i = 0; i < stats.Length; i++) {
 			int val = ZPlayerPrefs.GetInt (statsKeys [i], 1);
 
-			stats [i].text = val + string.Empty;
+			stats [i].text = val.ToString();
 			if (val > 1)
 				statDown [i].SetActive (true);
 			if (val < 5)

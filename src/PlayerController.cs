@@ -138,7 +138,7 @@ public class PlayerController : MonoBehaviour {
 					// Only the first touch's Began phase shoots, and not when it lands on a UI
 					// element.
 					if (!EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
-						Vector3 target = Camera.main.ScreenToWorldPoint ((Vector3)Input.GetTouch (0).position);
+						Vector3 target = Camera.main.ScreenToWorldPoint (Input.GetTouch (0).position);
 						Shoot (target);
 					}
 				}
