@@ -25,18 +25,15 @@ public class NotificationsManager : MonoBehaviour {
 		DateTime now = DateTime.Now;
 		// These fire seven and thirty days after today's midnight, at an evening hour 18..22, as
 		// notifications 2 and 3.
-		DateTime cometBackWeek = DateTime.Today.AddDays (7).AddHours (UnityEngine.Random.Range (18, 23)); //Every 7 days in evening
-		DateTime cometBackMonth = DateTime.Today.AddDays (30).AddHours (UnityEngine.Random.Range (18, 23)); //Every 30 days in evening
-		TimeSpan differenceWeek = cometBackWeek - now;
-		TimeSpan differenceMonth = cometBackMonth - now;
+		DateTime comeBackWeek = DateTime.Today.AddDays (7).AddHours (UnityEngine.Random.Range (18, 23)); //Every 7 days in evening
+		DateTime comeBackMonth = DateTime.Today.AddDays (30).AddHours (UnityEngine.Random.Range (18, 23)); //Every 30 days in evening
+		TimeSpan differenceWeek = comeBackWeek - now;
+		TimeSpan differenceMonth = comeBackMonth - now;
 
 		string notificationTitle = "Hobo with a Blastgun";
 		string notificationMessage = "Come back, new tasks are waiting for you!";
 
-		string notificationTitle2 = "Hobo with a Blastgun";
-		string notificationMessage2 = "Come back, new tasks are waiting for you!";
-
 		LocalNotification.SendNotification(2, differenceWeek, notificationTitle, notificationMessage, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty);//week
-		LocalNotification.SendNotification(3, differenceMonth, notificationTitle2, notificationMessage2, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty);//month
+		LocalNotification.SendNotification(3, differenceMonth, notificationTitle, notificationMessage, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty);//month
 	}
 }
